@@ -185,7 +185,7 @@ namespace SyveZo.DB
             int len = 0;
             if (sData.IndexOf('\0') > 0)
             {
-                len = sData.Substring(0, sData.IndexOf('\0') - 1).Length;
+                len = sData.Substring(0, sData.IndexOf('\0')).Length;
                 sData = sData.Substring(0, len);
             }
             sData = sData.Replace("'", "''").Replace("\\", "\\\\");

@@ -68,6 +68,23 @@ namespace SyveZo.Tests
             return db;
         }
 
+        /// <summary>
+        /// 테이블을 새로 만들고 _rows 를 파라미터로 넣음 (_columns: "id INT, name VARCHAR(20)")
+        /// </summary>
+        public static void Table(Database _db, string _table, string _columns, params object[][] _rows)
+        {
+            _db.ExecuteNonQuery("DROP TABLE IF EXISTS " + _table);
+            Assert.Equal(0, _db.ExecuteNonQuery("CREATE TABLE " + _table + " (" + _columns + ")"));
+
+            string[] names = _columns.Split(',').Select(c => c.Trim().Split(' ')[0]).ToArray();
+            foreach (object[] row in _rows)
+            {
+                string sql = string.Format("INSERT INTO {0} ({1}) VALUES ({2})", _table, string.Join(",", names.Take(row.Length)),
+                    string.Join(",", row.Select((v, i) => "@p" + i)));
+                Assert.Equal(1, _db.ExecuteNonQuery(sql, row.Select((v, i) => _db.CreateDbParameter("@p" + i, v)).ToArray()));
+            }
+        }
+
         public static string Setting(string _name, string _default)
         {
             return Environment.GetEnvironmentVariable(_name) ?? _default;
