@@ -11,6 +11,15 @@ namespace System.Data.SqlServerCe
     public sealed class SqlCeConnection : SqliteConnection
     {
         /// <summary>
+        /// SQL CE 처럼 연결 풀을 쓰지 않음 (닫으면 파일도 닫힘)
+        /// </summary>
+        public override string ConnectionString
+        {
+            get { return base.ConnectionString; }
+            set { base.ConnectionString = new SqliteConnectionStringBuilder(value) { Pooling = false }.ToString(); }
+        }
+
+        /// <summary>
         /// 연결후 SQLite 에 없는 SQL 함수(LAST_INSERT_ID, LEN, ISNUMERIC) 등록
         /// </summary>
         public override void Open()
@@ -76,7 +85,7 @@ namespace System.Data.SqlServerCe
         /// </summary>
         public void CreateDatabase()
         {
-            using (SqliteConnection conn = new SqliteConnection(m_connectionString))
+            using (SqlCeConnection conn = new SqlCeConnection { ConnectionString = m_connectionString })
             {
                 conn.Open();
             }

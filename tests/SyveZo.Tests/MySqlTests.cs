@@ -241,7 +241,8 @@ namespace SyveZo.Tests
         public void ConnectedUsers()
         {
             int before = m_db.GetConnectUsersCount(0);
-            DbMySQL other = TestDb.NewMySql();
+            DbMySQL other = new DbMySQL();
+            other.OpenDB(m_db.DbHost, m_db.DbName, m_db.DbUser, TestDb.Setting("SYVEZO_DB_PASSWORD", "syvezo"), ";Pooling=false");
 
             Assert.True(before >= 1);
             Assert.Equal(before + 1, m_db.GetConnectUsersCount(0));
