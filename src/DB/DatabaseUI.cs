@@ -192,7 +192,7 @@ namespace SyveZo.DB
                 sWhere += " and " + addWhere;
             }
                         
-			if( db.IsUniq(tablename, fieldname, db.AddSlashes(data), sWhere) )
+			if( db.IsUniq(tablename, fieldname, data, sWhere) )
             {
 				return true;
             }
