@@ -45,8 +45,7 @@ namespace System.Data.SqlServerCe
             }
             else if (string.Equals(_collectionName, "COLUMNS", StringComparison.OrdinalIgnoreCase))
             {
-                sql = "SELECT m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.type AS DATA_TYPE"
-                    + " FROM sqlite_master m JOIN pragma_table_info(m.name) p";
+                sql = "SELECT m.name AS TABLE_NAME, p.name AS COLUMN_NAME FROM sqlite_master m JOIN pragma_table_info(m.name) p";
             }
             else
             {

@@ -63,6 +63,11 @@ namespace SyveZo.Tests
             Assert.Equal("c", m_db.ExecuteScalar("SELECT name FROM t_run WHERE id = 2"));
             Assert.Equal(10, m_db.ExecuteScalarObject("SELECT k2 FROM t_run WHERE id = 1"));
             Assert.Equal(-1, m_db.ExecuteNonQuerySilent("INSERT INTO no_such_table VALUES (1)"));
+            using (DbCommand cmd = m_db.CreateCommand())
+            {
+                cmd.CommandText = "SELECT COUNT(*) FROM t_run";
+                Assert.Equal(3L, cmd.ExecuteScalar());
+            }
 
             Assert.True(m_db.ExecuteReader("SELECT name FROM t_run WHERE id = 1", out DbDataReader reader));
             Assert.True(reader.Read());
