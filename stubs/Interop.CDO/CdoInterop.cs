@@ -4,7 +4,6 @@ namespace CDO
 {
     public enum CdoSendUsing
     {
-        cdoSendUsingPickup = 1,
         cdoSendUsingPort = 2
     }
 
