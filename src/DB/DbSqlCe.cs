@@ -268,7 +268,7 @@ namespace SyveZo.DB
                 sData = sData.Substring(0, x);
             }
 
-            sData = sData.Replace("'", "''").Replace("\\", "\\\\");     // MS SQL
+            sData = sData.Replace("'", "''");     // MS SQL: 역슬래시는 일반 문자
 
             return sData;
         }

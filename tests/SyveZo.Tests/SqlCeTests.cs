@@ -80,6 +80,18 @@ namespace SyveZo.Tests
         }
 
         [Fact]
+        public void BackslashIsPlainText()
+        {
+            TestDb.Table(m_db, "t_path", "id INT, name VARCHAR(40)");
+            string path = @"C:\자료\O'Neil";
+            m_db.ExecuteNonQuery("INSERT INTO t_path VALUES (1, " + m_db.InsertAppendA(new System.Text.StringBuilder(), path) + ")");
+
+            Assert.Equal(path, m_db.ExecuteScalar("SELECT name FROM t_path"));
+            Assert.True(m_db.IsExistRow("t_path", "name", path, false));
+            Assert.Equal(1, m_db.ExecuteDeleteA("t_path", "name", path));
+        }
+
+        [Fact]
         public void MakeKeys()
         {
             TestDb.Table(m_db, "t_keys", "seq INT, code VARCHAR(10), id INTEGER PRIMARY KEY AUTOINCREMENT",
