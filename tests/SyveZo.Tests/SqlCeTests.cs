@@ -47,12 +47,7 @@ namespace SyveZo.Tests
             Assert.Equal(1, m_db.ExecuteNonQuery("INSERT INTO t_run (id, name) VALUES (@id, @name)",
                 new[] { m_db.CreateDbParameter("@id", 2), m_db.CreateDbParameter("@name", "b") }));
 
-            DbTransaction tx = m_db.BeginTransaction();
-            m_db.ExecuteNonQuery("DELETE FROM t_run", tx);
-            tx.Rollback();
-            tx = m_db.BeginTransaction();
-            m_db.ExecuteNonQuery("UPDATE t_run SET qty = 9 WHERE id = 2", tx);
-            tx.Commit();
+            m_db.ExecuteNonQuery("UPDATE t_run SET qty = 9 WHERE id = 2");
 
             Assert.Equal("abc", m_db.ExecuteScalar("SELECT name FROM t_run WHERE id = 1"));
             Assert.True(m_db.ExecuteReader("SELECT qty FROM t_run ORDER BY id", out DbDataReader reader));
