@@ -507,9 +507,16 @@ namespace SyveZo.DB
             {
                 dtValue = null;
             }
-            else
+            else if (_fieldValue is DateTime)
             {
                 dtValue = (DateTime)_fieldValue;
+            }
+            else
+            {
+                if (DateTime.TryParse(_fieldValue.ToString(), out DateTime temp))
+                    dtValue = temp;
+                else
+                    dtValue = null;
             }
 
             if (_sb.Length == 0)
@@ -588,6 +595,11 @@ namespace SyveZo.DB
                 MessageBox.Show(ex.Message + "\r\n" + sSQL, "GetDataTable Error");
                 return null;
             }
+            finally
+            {
+                da.SelectCommand.Dispose();
+                da.Dispose();
+            }
 
         }
 
@@ -601,6 +613,8 @@ namespace SyveZo.DB
         {
             string sql = string.Format("SELECT * FROM {0} WHERE 1<0", _tableName);
             DataTable table = this.GetDataTable(sql);
+            if (table == null) return null;
+
             return table.NewRow();
         }
 
@@ -754,7 +768,7 @@ namespace SyveZo.DB
             else
             {
                 sqlGetLastSeq = "SELECT MAX(" + sField + ") FROM " + sTBL
-                    + " WHERE LEN(" + sField + ")=" + iCodeLen + " AND ISNUMERIC(" + sField + ")";
+                    + " WHERE LEN(" + sField + ")=" + iCodeLen + " AND ISNUMERIC(" + sField + ")<>0";
             }
 
             if (!sWHERE.Equals("")) sqlGetLastSeq += " AND " + sWHERE;
@@ -781,7 +795,7 @@ namespace SyveZo.DB
                 else
                 {
                     //****** convert방식으로는 정확히 판단하지 못함. sqlite::GetMaxCodeNum(B-888888888888)같은 경우 에러발생
-                    int num = Convert.ToInt32(objTemp);
+                    long num = Convert.ToInt64(objTemp);
                     if (num < (Math.Pow(10, Convert.ToDouble(iCodeLen)) - 1))
                         retCode = string.Format("{0:D" + iCodeLen + "}", ++num);
                     else

@@ -23,7 +23,7 @@ namespace SyveZo.DB
 		public static void BindFindKeyCombo( ComboBox cmb1, List<string> vdp1 , int defidx)
 		{
 			cmb1.DisplayMember = "Value" ;
-			cmb1.SelectedValue = "Key" ;
+			cmb1.ValueMember = "Key" ;
 			cmb1.DataSource = vdp1;
 
 			if (defidx < cmb1.Items.Count)
@@ -171,7 +171,7 @@ namespace SyveZo.DB
                     opsql = " LIKE '" + s + "%'";
                     break;
                 case "=":
-                    opsql = " = " + n + s + n;
+                    opsql = " = " + n + sData.Replace("'", "''").Replace("\\", "\\\\") + n;
                     break;
                 default:
                     {

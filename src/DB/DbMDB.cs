@@ -54,7 +54,9 @@ namespace SyveZo.DB
                 return _sql;
             }
 
-            return _sql.Insert(firstSelectPos + 6, " TOP " + _limit.ToString());
+            //DISTINCT(ROW) 가 있으면 그 뒤에 TOP 을 넣음 (Jet 문법)
+            Match distinct = Regex.Match(_sql.Substring(firstSelectPos + 6), @"^\s+DISTINCT(ROW)?\b", RegexOptions.IgnoreCase);
+            return _sql.Insert(firstSelectPos + 6 + distinct.Length, " TOP " + _limit.ToString());
         }
 
         public override DbParameter CreateDbParameter()
@@ -93,7 +95,7 @@ namespace SyveZo.DB
                 case CommonDbType.Int64 : type = OleDbType.BigInt; break;
                 case CommonDbType.Date: type = OleDbType.DBDate; break;
                 case CommonDbType.Time: type = OleDbType.DBTime; break;
-                case CommonDbType.DateTime: type = OleDbType.DBDate; break;
+                case CommonDbType.DateTime: type = OleDbType.Date; break;
                 case CommonDbType.Binary: type = OleDbType.Binary; break;
                 case CommonDbType.VarChar: type = OleDbType.VarChar; break;
             }

@@ -43,8 +43,10 @@ namespace SyveZo.DB
                     return false;
                 }
 
-                SqlCeEngine engine = new SqlCeEngine(connectionStringWithPassword);
-                engine.CreateDatabase();
+                using (SqlCeEngine engine = new SqlCeEngine(connectionStringWithPassword))
+                {
+                    engine.CreateDatabase();
+                }
 
                 return true;
             }

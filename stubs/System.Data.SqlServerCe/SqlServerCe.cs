@@ -70,7 +70,7 @@ namespace System.Data.SqlServerCe
         }
     }
 
-    public sealed class SqlCeEngine
+    public sealed class SqlCeEngine : IDisposable
     {
         private readonly string m_connectionString;
 
@@ -88,6 +88,13 @@ namespace System.Data.SqlServerCe
             {
                 conn.Open();
             }
+        }
+
+        /// <summary>
+        /// 붙잡은 자원이 없음
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 

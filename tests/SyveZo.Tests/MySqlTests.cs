@@ -92,6 +92,11 @@ namespace SyveZo.Tests
             Assert.Equal(-1, ret);
             Assert.Equal("ExecuteNonQuery Error", shown.Single().Caption);
             Assert.Contains("no_such_table", shown.Single().Text);
+
+            DataRow row = new DataTable().NewRow();
+            shown = Dialogs.Answer(() => row = m_db.GetNewDataRow("no_such_table"));
+            Assert.Null(row);
+            Assert.Equal("GetDataTable Error", shown.Single().Caption);
         }
 
         [Fact]
