@@ -71,7 +71,7 @@ namespace SyveZo.Email
                 mMsg.To = toAddress;
                 mMsg.TextBody = body;
 
-                for (int i = 0; i < files.Length; ++i)
+                for (int i = 0; files != null && i < files.Length; ++i)
                 {
                     if (files[i] == null) { continue; }
 
@@ -191,11 +191,6 @@ namespace SyveZo.Email
             try
             {
                 smtp.Send(mailMsg);
-
-                for (i = 0; i < mailMsg.Attachments.Count; i++)
-                {
-                    mailMsg.Attachments[i].ContentStream.Close();
-                }
             }
             catch (Exception ex)
             {
@@ -206,6 +201,13 @@ namespace SyveZo.Email
                     "메일 전송 오류",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
+            }
+            finally
+            {
+                for (i = 0; i < mailMsg.Attachments.Count; i++)
+                {
+                    mailMsg.Attachments[i].ContentStream.Close();
+                }
             }
 
             return true;
