@@ -46,9 +46,7 @@ namespace SyveZo
         /// </summary>
         public static string GetCompNameAlias(string CompName)
         {
-            string str=string.Empty;
-
-            str = CompName.Replace("(주)", "").Replace("(유)", "").Replace("㈜", "");
+            string str = CompName.Replace("(주)", "").Replace("(유)", "").Replace("㈜", "");
             if (str.Equals("")) return CompName;
 
             return str;

@@ -6,7 +6,7 @@ namespace SyveZo
     {
         public static DialogResult ShowYesNo(string text, string _caption = "", bool defaultYN = false)
         {
-            MessageBoxDefaultButton nDefault = MessageBoxDefaultButton.Button1;
+            MessageBoxDefaultButton nDefault;
 
             if (defaultYN == true)
             {
@@ -70,7 +70,7 @@ namespace SyveZo
 
         public static DialogResult ShowYesNoCancel(string text, string _caption = "", int _defaultYNC = 3)
         {
-            MessageBoxDefaultButton nDefault = MessageBoxDefaultButton.Button1; ;
+            MessageBoxDefaultButton nDefault;
 
             if (_defaultYNC == 1)
             {

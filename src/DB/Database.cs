@@ -85,15 +85,13 @@ namespace SyveZo.DB
                     else
                         num = Convert.ToInt32(obj);
                     this.m_logWriter.Write(cmdText, num.ToString(), span, false);
-                    int num2 = num;
-                    return num2;
+                    return num;
                 }
                 catch (Exception ex)
                 {
                     this.m_logWriter.Write(cmdText, "[ERR]" + ex.Message, TimeSpan.Zero, false);
-                    int num2 = num;
                     MessageBox.Show(ex.Message + "\r\n" + cmdText, "GetRowCount Error");
-                    return num2;
+                    return num;
                 }
                 finally
                 {
@@ -796,7 +794,7 @@ namespace SyveZo.DB
                 {
                     //****** convert방식으로는 정확히 판단하지 못함. sqlite::GetMaxCodeNum(B-888888888888)같은 경우 에러발생
                     long num = Convert.ToInt64(objTemp);
-                    if (num < (Math.Pow(10, Convert.ToDouble(iCodeLen)) - 1))
+                    if (num < (Math.Pow(10, iCodeLen) - 1))
                         retCode = string.Format("{0:D" + iCodeLen + "}", ++num);
                     else
                     {
@@ -1188,11 +1186,7 @@ namespace SyveZo.DB
 
         public DataTable GetDbSchema(string _collectionName, string _tableName)
         {
-            var restrictions = new string[4];
-            restrictions[0] = null;
-            restrictions[1] = null;
-            restrictions[2] = _tableName;
-            restrictions[3] = null;
+            string[] restrictions = new string[] { null, null, _tableName, null };
 
             return DbConnX.GetSchema(_collectionName, restrictions);
         }

@@ -138,11 +138,7 @@ namespace SyveZo.DB
         public override bool IsExistTable(string _tableName)
         {
             bool bExist = false;
-            string[] restrictions = new string[4];
-            restrictions[0] = null;
-            restrictions[1] = null;
-            restrictions[2] = _tableName;
-            restrictions[3] = null;
+            string[] restrictions = new string[] { null, null, _tableName, null };
 
             DataTable dt = DbConnX.GetSchema(OleDbMetaDataCollectionNames.Tables, restrictions);
             bExist = dt.Rows.Count > 0;
@@ -153,11 +149,7 @@ namespace SyveZo.DB
         public override bool IsExistColumn(string _tableName, string _columnName)
         {
             bool bExist = false;
-            string[] restrictions = new string[4];
-            restrictions[0] = null;
-            restrictions[1] = null;
-            restrictions[2] = _tableName;
-            restrictions[3] = null;
+            string[] restrictions = new string[] { null, null, _tableName, null };
 
             DataTable dt = DbConnX.GetSchema(OleDbMetaDataCollectionNames.Columns, restrictions);
             bExist = dt.Select(string.Format("COLUMN_NAME='{0}'", AddSlashes(_columnName))).Length > 0;
@@ -172,11 +164,9 @@ namespace SyveZo.DB
                 return string.Empty;
             }
 
-            int len = 0;
             if (sData.IndexOf('\0') > 0)
             {
-                len = sData.Substring(0, sData.IndexOf('\0')).Length;
-                sData = sData.Substring(0, len);
+                sData = sData.Substring(0, sData.IndexOf('\0'));
             }
             sData = sData.Replace("'", "''");
   

@@ -182,11 +182,9 @@ namespace SyveZo.DB
                 return string.Empty;
             }
 
-            int len = 0;
             if (sData.IndexOf('\0') > 0)
             {
-                len = sData.Substring(0, sData.IndexOf('\0')).Length;
-                sData = sData.Substring(0, len);
+                sData = sData.Substring(0, sData.IndexOf('\0'));
             }
             sData = sData.Replace("'", "''").Replace("\\", "\\\\");
 

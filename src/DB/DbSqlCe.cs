@@ -263,11 +263,9 @@ namespace SyveZo.DB
                 return string.Empty;
             }
 
-            int x = 0;
             if (sData.IndexOf('\0') > 0)
             {
-                x = sData.Substring(0, sData.IndexOf('\0')).Length;
-                sData = sData.Substring(0, x);
+                sData = sData.Substring(0, sData.IndexOf('\0'));
             }
 
             sData = sData.Replace("'", "''");     // MS SQL: 역슬래시는 일반 문자

@@ -47,8 +47,7 @@ namespace SyveZo.Email
             try
             {
                 CDO.Message mMsg = (CDO.Message)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("CD000001-8B95-11D1-82DB-00C04FB1625D")));
-                CDO.IConfiguration temp = mMsg.Configuration;
-                ADODB.Fields mField = temp.Fields;
+                ADODB.Fields mField = mMsg.Configuration.Fields;
                 ADODB.Field oField = mField[SEND_USING];
 
                 oField.Value = CDO.CdoSendUsing.cdoSendUsingPort;
