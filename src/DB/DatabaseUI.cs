@@ -20,11 +20,11 @@ namespace SyveZo.DB
 			}
 		}
 		
-		public static void BindFindKeyCombo( ComboBox cmb1, List<string> vdp1 , int defidx)
+		public static void BindFindKeyCombo( ComboBox cmb1, List<string> findKeys , int defidx)
 		{
 			cmb1.DisplayMember = "Value" ;
 			cmb1.ValueMember = "Key" ;
-			cmb1.DataSource = vdp1;
+			cmb1.DataSource = findKeys;
 
 			if (defidx < cmb1.Items.Count)
 			{

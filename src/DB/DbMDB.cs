@@ -328,10 +328,10 @@ namespace SyveZo.DB
             return ret;
         }
 
-        private int GetEndBlaceIndex(string _text, int startIndex)//다음에 바뀔 문구, 시작위치
+        private int GetEndBraceIndex(string _text, int startIndex)//다음에 바뀔 문구, 시작위치
         {
             bool findQuot = false;
-            int findBlaceDepth = 0;
+            int findBraceDepth = 0;
 
 
             for (int i = startIndex; i < _text.Length; i++)
@@ -349,15 +349,15 @@ namespace SyveZo.DB
 
                     if (_text[i] == '(')
                     {
-                        findBlaceDepth++;
+                        findBraceDepth++;
                     }
                     else if (_text[i] == ')')
                     {
-                        if (findBlaceDepth <= 1)
+                        if (findBraceDepth <= 1)
                         {
                             return i;
                         }
-                        findBlaceDepth--;
+                        findBraceDepth--;
                     }
                 }
             }
@@ -365,7 +365,7 @@ namespace SyveZo.DB
             return -1;
         }
 
-        private string ReplaceSqlSyntax_SUBSTRING(string _sql)
+        private string ReplaceSqlSyntax_IF(string _sql)
         {
             string ret = _sql;
 
@@ -382,15 +382,15 @@ namespace SyveZo.DB
 
             while ((findIndex = ret.IndexOf("CONCAT(", findIndex, StringComparison.InvariantCultureIgnoreCase)) != -1)
             {
-                int endBlaceIndex = GetEndBlaceIndex(ret, findIndex + "CONCAT(".Length - 1);
-                if (endBlaceIndex == -1) return ret;
+                int endBraceIndex = GetEndBraceIndex(ret, findIndex + "CONCAT(".Length - 1);
+                if (endBraceIndex == -1) return ret;
 
-                ret = ret.Remove(endBlaceIndex, 1);
+                ret = ret.Remove(endBraceIndex, 1);
                 ret = ret.Remove(findIndex, "CONCAT(".Length);
-                endBlaceIndex = endBlaceIndex - "CONCAT(".Length;
+                endBraceIndex = endBraceIndex - "CONCAT(".Length;
 
                 bool findQuot = false;
-                for (int i = 0, j = findIndex; j < endBlaceIndex + i; j++)
+                for (int i = 0, j = findIndex; j < endBraceIndex + i; j++)
                 {
                     if (ret[j] == '\'')
                     {
