@@ -21,12 +21,12 @@ namespace SyveZo.DB
         #endregion
 
         /// <summary>
-        /// SQLCE DB文件 생성
+        /// SQLCE DB파일 생성
         /// </summary>
         /// <param name="_dbName">
-        /// DB文件 이름</param>
+        /// DB파일 이름</param>
         /// <param name="_IsDelete">
-        /// 기존 DB 文件 削除 여부</param>
+        /// 기존 DB파일 삭제 여부</param>
         /// <returns></returns>
         public bool CreateDB(string _dbName, bool _IsDelete)
         {
@@ -68,7 +68,7 @@ namespace SyveZo.DB
         }
 
         /// <summary>
-        /// _host: DB파일 이름, _id, _passwd 는 빈값으로 빤힘
+        /// _host: DB파일 이름, _id, _passwd 는 빈값으로 넘김
         /// </summary>
         public override bool OpenDB(string _host, string _db, string _id, string _passwd, string _additionConnString)
         {

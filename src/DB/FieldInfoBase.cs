@@ -29,7 +29,7 @@ namespace SyveZo.DB
         /// <param name="data">
         /// 조건에 해당하는 값. 작은 따옴표는 자동으로 처리해줌. ex) "test", "test0", "test'multi'1", ...</param>
         /// <param name="isEqual">
-        /// true 는 "딤" 형태, false 는 "딤x" 형태.</param>
+        /// true 는 "=" 형태, false 는 "<>" 형태.</param>
         public string GetSqlEqual(string data, bool isEqual)
         {
             string sql;
